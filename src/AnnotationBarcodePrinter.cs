@@ -7,7 +7,6 @@ using System.Threading;
 using Aspose.BarCode.Generation;
 using Aspose.Pdf;
 using CEActAnnotations.Settings;
-using CECommon.Enumerators;
 using CECommon.Interfaces;
 using CECommon.Settings;
 using CECommon.Structures;
@@ -108,7 +107,7 @@ namespace CEActAnnotations
             int counterFilePos = annotationText.ToLower().IndexOf("{cecounterfile}");
             if (counterFilePos >= 0)
             {
-                if (settings.CounterFileType == BarcodeAnnotationCntrTypes.SimpleCntr)
+                if (settings.CounterFileType == CounterFileTypes.Simple)
                 {
                     output.BarcodeAnnotationCntr = UpdateBarcodeCounterSimple(cntrFileName, settings.CounterOption, settings);
                 }
@@ -128,7 +127,7 @@ namespace CEActAnnotations
 
 
             //Add start and stop for specific formats
-            if (settings.BarcodeType == AnnotationBarcodeTypes.Code39FullASCII ||
+            if (settings.BarcodeType == AnnotationBarcodeTypes.Code39Extended ||
                 settings.BarcodeType == AnnotationBarcodeTypes.Code39Standard)
             {
                 // Code 39 cannot encode lowercase letters or braces, so the text is uppercased and
@@ -228,10 +227,10 @@ namespace CEActAnnotations
                     }
                     else if (settings.DocumentLocation.ToString().StartsWith("Page"))
                     {
-                        // Only the last character of the enum name is read, so "Page3" gives page
-                        // 3; a name like "Page12" would yield page 2. The value is used as a
-                        // one-based page index and must not exceed the page count.
-                        firstPage = Convert.ToInt32(settings.DocumentLocation.ToString().Substring(settings.DocumentLocation.ToString().Length - 1, 1));
+                        // The whole number after "Page" is read, so "Page3" gives page 3 and
+                        // "Page10" page 10. The value is used as a one-based page index and must
+                        // not exceed the page count.
+                        firstPage = Convert.ToInt32(settings.DocumentLocation.ToString().Substring("Page".Length));
                         lastPage = firstPage;
                     }
 
@@ -363,7 +362,7 @@ namespace CEActAnnotations
             int margin = 0;
 
             //AutoWidth max only works for 1D, cap to minimum size for 2D barcodes
-            if (settings.BarcodeType == AnnotationBarcodeTypes.Datalogic2of5Interleaved ||
+            if (settings.BarcodeType == AnnotationBarcodeTypes.Codabar ||
                 settings.BarcodeType == AnnotationBarcodeTypes.DataMatrix ||
                 settings.BarcodeType == AnnotationBarcodeTypes.PDF417 ||
                 settings.BarcodeType == AnnotationBarcodeTypes.QR )

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CECommon.Structures;
 using Aspose.Pdf;
-using Aspose.Pdf.Xmp;
 using Aspose.Pdf.Facades;
 using CECommon.Processing;
 using CECommon.Interfaces;
@@ -169,11 +168,12 @@ namespace CEActAnnotations
             // matches; a null document falls back to index 0 but its alternatives are skipped
             // anyway.
             int mediaIndex = wfDoc?.Media.IndexOf(medium) ?? 0;
-            // Walks the inserted positions from last to first, so each shift of alternative page
-            // indices is applied against positions that earlier shifts have not yet moved.
-            for (int x = addedPages.Count - 1; x >= 0 ; x--)
+            // Walks the inserted positions in the order they were added, from the highest to the
+            // lowest, so each shift of page indices is applied against positions that earlier
+            // shifts have not yet moved.
+            for (int x = 0; x < addedPages.Count; x++)
             {
-                medium.UpdateInsertedPage(x);
+                medium.UpdateInsertedPage(addedPages[x]);
                 if (wfDoc != null)
                 {
                     foreach (IExtractionResult extractionResult in wfDoc.ExtractionResults.Results)
@@ -484,9 +484,8 @@ namespace CEActAnnotations
                 }
                 else if (settings.DocumentLocation.ToString().StartsWith("Page"))
                 {
-                    // Only the last character of the enum name is parsed, so names like Page1 to
-                    // Page9 work; a two-digit name such as Page10 would give page 0.
-                    startPage = Convert.ToInt32(settings.DocumentLocation.ToString().Substring(settings.DocumentLocation.ToString().Length - 1, 1));
+                    // The whole number after "Page" is parsed, so Page10 gives page 10.
+                    startPage = Convert.ToInt32(settings.DocumentLocation.ToString().Substring("Page".Length));
                     endPage = startPage;
                 }
                 List<Int32> rgiPageNumFullDoc = new List<int>();

@@ -108,7 +108,7 @@ namespace CEActAnnotations
             int cntrFilePos = annotationText.ToLower().IndexOf("{cecounterfile}");
             if (cntrFilePos >= 0)
             {
-                if (settings.CounterFileType == CounterTypes.Simple)
+                if (settings.CounterFileType == CounterFileTypes.Simple)
                 {
                     output.TextAnnotationCntr = UpdateBarcodeCounterSimple(cntrFileName, settings.CounterOption, settings);
                 }
@@ -203,7 +203,7 @@ namespace CEActAnnotations
                     }
                     else if (settings.DocumentLocation.ToString().StartsWith("Page"))
                     {
-                        startPage = Convert.ToInt32(settings.DocumentLocation.ToString().Substring(settings.DocumentLocation.ToString().Length - 1, 1));
+                        startPage = Convert.ToInt32(settings.DocumentLocation.ToString().Substring("Page".Length));
                         endPage = startPage;
                     }
                     // The counter is fetched once per stamped page, so with EveryPage and an
