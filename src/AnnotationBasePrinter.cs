@@ -380,9 +380,7 @@ namespace CEActAnnotations
                                 {
                                     sbWriteTxt.AppendLine(cntrFileData2.Key + ";" + cntrFileData2.Value);
                                 }
-                                // The whole file is rewritten in the default encoding (UTF-8),
-                                // even though it is read as ISO-8859-1.
-                                File.WriteAllText(sFile, sbWriteTxt.ToString());
+                                File.WriteAllText(sFile, sbWriteTxt.ToString(), System.Text.Encoding.GetEncoding("iso-8859-1"));
                                 break;
                             case AnnotationCounterOptions.IncrementBefore: // increment counter before printing
                                 if (!newKeyAdded)
@@ -398,7 +396,7 @@ namespace CEActAnnotations
                                 {
                                     sbWriteTxt.AppendLine(cntrFileData2.Key + ";" + cntrFileData2.Value);
                                 }
-                                File.WriteAllText(sFile, sbWriteTxt.ToString());
+                                File.WriteAllText(sFile, sbWriteTxt.ToString(), System.Text.Encoding.GetEncoding("iso-8859-1"));
                                 break;
                             // With None, a newly added key is not written back, so it does not
                             // persist.

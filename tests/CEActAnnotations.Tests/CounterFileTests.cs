@@ -83,6 +83,11 @@ namespace CEActAnnotations.Tests
                 settings.CounterFileMinValueLength = 3;
                 Assert.Equal("005", Next(workspace, settings, Workspace.Document(pdf, "DocType", "inv")));
                 Assert.Equal(new[] { "INV;006", "CRN;11", "NEW;1" }, File.ReadAllLines(settings.CounterFileName));
+
+                // A key with an accented letter still matches after the file is written back.
+                File.WriteAllText(settings.CounterFileName, "Société;5\n", System.Text.Encoding.GetEncoding("iso-8859-1"));
+                Assert.Equal("005", Next(workspace, settings, Workspace.Document(pdf, "DocType", "Société")));
+                Assert.Equal("006", Next(workspace, settings, Workspace.Document(pdf, "DocType", "Société")));
             }
         }
 
