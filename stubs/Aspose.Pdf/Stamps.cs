@@ -69,6 +69,8 @@ namespace Aspose.Pdf
         {
             using (XImage xImage = XImage.FromStream(new MemoryStream(image)))
             {
+                // Unsmoothed, so that barcode modules keep sharp edges when enlarged.
+                xImage.Interpolate = false;
                 gfx.DrawImage(xImage, Left(page, Width), Bottom(page) - Height, Width, Height);
             }
         }
