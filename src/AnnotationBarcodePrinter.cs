@@ -52,7 +52,7 @@ namespace CEActAnnotations
                         // Skipping is only allowed when another export document exists; if this is
                         // the only one, the error is rethrown so an export never ends with every
                         // document ignored.
-                        if (docProcess.AllExportDocuments.Any(p => p != doc))
+                        if (docProcess.AllExportDocuments.Any(p => p != doc && p.DocumentState.State != DocumentState.DocumentStates.Ignored))
                         {
                             doc.DocumentState.State = DocumentState.DocumentStates.Ignored;
                             doc.DocumentState.Note = e.Message;
@@ -163,7 +163,8 @@ namespace CEActAnnotations
             this.progress.Report(new ProgressMessage($"Adding barcode to file: {Path.GetFileName(medium.FileName)}", processId, ProgressTypes.Info));
             string newFileName = medium.FileName.Replace(Path.GetFileName(medium.FileName), Path.GetFileNameWithoutExtension(medium.FileName) + "_bc" + Path.GetExtension(medium.FileName));
 
-            using (Document pdfDocument = new Document(medium.FileName))
+            // The source is read into memory, so the rebuilt copy can be saved over it.
+            using (Document pdfDocument = new Document(new MemoryStream(File.ReadAllBytes(medium.FileName))))
             {
                 // Convert the source .pdf document to PDF 1.4 format
                 try
@@ -228,10 +229,10 @@ namespace CEActAnnotations
                     else if (settings.DocumentLocation.ToString().StartsWith("Page"))
                     {
                         // The whole number after "Page" is read, so "Page3" gives page 3 and
-                        // "Page10" page 10. The value is used as a one-based page index and must
-                        // not exceed the page count.
+                        // "Page10" page 10. The value is used as a one-based page index, and a
+                        // page past the last one gets no barcode.
                         firstPage = Convert.ToInt32(settings.DocumentLocation.ToString().Substring("Page".Length));
-                        lastPage = firstPage;
+                        lastPage = Math.Min(firstPage, document.Pages.Count);
                     }
 
                     for (int i = firstPage; i <= lastPage; i++)
@@ -243,6 +244,7 @@ namespace CEActAnnotations
                         //Create the image for barcode
                         MemoryStream barcodeImgStream = new MemoryStream();
                         float margin = GenerateBarcodeStream(barcodeImgStream, settings, annotationValue);
+                        barcodeImgStream.Position = 0;
 
                         Bitmap loadFileBarcodeImage = new Bitmap(barcodeImgStream);
 
@@ -268,6 +270,7 @@ namespace CEActAnnotations
 
                         if (settings.Rotation > 0)
                         {
+                            barcodeImgStream.Position = 0;
                             System.Drawing.Image image = System.Drawing.Image.FromStream(barcodeImgStream);
 
                             switch (settings.Rotation)
@@ -287,6 +290,7 @@ namespace CEActAnnotations
                             }
                             ms = new MemoryStream();
                             image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                            image.Dispose();
                             imageStamp = new ImageStamp(ms);
                         }
                         else
@@ -340,6 +344,7 @@ namespace CEActAnnotations
 
                         imageStamp.Opacity = 1;
                         annotationPage.AddStamp(imageStamp);
+                        loadFileBarcodeImage.Dispose();
                     }
 
                     //Save pdf with new barcode images.
@@ -437,7 +442,9 @@ namespace CEActAnnotations
     
                     Bitmap fixedSizeImage = generator.GenerateBarCodeImage();
                     fixedSizeImage.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    fixedSizeImage.Dispose();
                 }
+                tempImage.Dispose();
             }
             return margin;
         }

@@ -65,7 +65,7 @@ namespace CEActAnnotations
                 {
                     // Rejecting a document is only allowed while another export document remains;
                     // otherwise the error stops the whole process.
-                    if (docProcess.ISelectedWorkflow.IgnoreErrorDocuments && docProcess.AllExportDocuments.Any(p => p != doc))
+                    if (docProcess.ISelectedWorkflow.IgnoreErrorDocuments && docProcess.AllExportDocuments.Any(p => p != doc && p.DocumentState.State != DocumentState.DocumentStates.RejectDocument))
                     {
                         doc.DocumentState.State = DocumentState.DocumentStates.RejectDocument;
                         doc.DocumentState.Note = ex.Message;
@@ -146,7 +146,8 @@ namespace CEActAnnotations
             // Update the original file with new pdf document which may also contain some margins
             String sTmpFile = medium.FileName.Replace(Path.GetFileName(medium.FileName), Path.GetFileNameWithoutExtension(medium.FileName) + "_txt" + Path.GetExtension(medium.FileName));
 
-            using (Document inputDocument = new Document(medium.FileName))
+            // The source is read into memory, so the rebuilt file can be saved over it.
+            using (Document inputDocument = new Document(new MemoryStream(File.ReadAllBytes(medium.FileName))))
             {
                 try
                 {
@@ -204,7 +205,8 @@ namespace CEActAnnotations
                     else if (settings.DocumentLocation.ToString().StartsWith("Page"))
                     {
                         startPage = Convert.ToInt32(settings.DocumentLocation.ToString().Substring("Page".Length));
-                        endPage = startPage;
+                        // A page past the last one gets no stamp.
+                        endPage = Math.Min(startPage, doc.Pages.Count);
                     }
                     // The counter is fetched once per stamped page, so with EveryPage and an
                     // increment option each page gets its own number.

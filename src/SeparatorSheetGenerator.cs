@@ -43,9 +43,10 @@ namespace CEActAnnotations
             using (var document = new Document(infile))
             {
                 var ms = new MemoryStream();
-                // The barcode PNG is written into ms. The same stream then feeds both the Bitmap,
-                // used for its pixel size, and the ImageStamp.
+                // The barcode PNG is written into ms and read back from its start. The same stream
+                // then feeds both the Bitmap, used for its pixel size, and the ImageStamp.
                 GenerateBarcodeStream(ms, barcodeType, barcodeText, width, height);
+                ms.Position = 0;
                 using (var barcodeImage = new Bitmap(ms))
                 {
                     var documentHeight = document.Pages[1].MediaBox.Height;
@@ -157,8 +158,12 @@ namespace CEActAnnotations
                     // 150, height 40 and an image 120 high give 150 * (120 / 40) = 450. Because
                     // height is a float, the division is not integer division.
                     generator.Parameters.ImageWidth.Millimeters = width * (image.Height / height);
-                    generator.GenerateBarCodeImage().Save(ms, ImageFormat.Png);
+                    using (var fixedSizeImage = generator.GenerateBarCodeImage())
+                    {
+                        fixedSizeImage.Save(ms, ImageFormat.Png);
+                    }
                 }
+                image.Dispose();
             }
         }
 
@@ -196,15 +201,13 @@ namespace CEActAnnotations
         }
 
         /// <summary>
-        /// Location is a plain file path. Passing it through UriBuilder and UnescapeDataString
-        /// turns escapes such as %20 back into characters before the directory is taken.
+        /// Location is a plain file path, so its directory is taken as it stands; a '#' or '%'
+        /// in a folder name is kept.
         /// </summary>
         public string GetAssemblyDirectory()
         {
             var codeBase = Assembly.GetExecutingAssembly().Location;
-            var uri = new UriBuilder(codeBase);
-            var path = Uri.UnescapeDataString(uri.Path);
-            return Path.GetDirectoryName(path);
+            return Path.GetDirectoryName(codeBase);
         }
 
     }

@@ -55,6 +55,15 @@ namespace CEActAnnotations.Tests
 
                 string[] texts = Workspace.PageTexts(document.Media[0].FileName);
                 Assert.Equal(new[] { 9 }, Enumerable.Range(0, 10).Where(i => texts[i].Contains("Tenth")));
+
+                // A document with fewer pages goes on without a stamp, for both printers.
+                var shortDocument = Workspace.Document(workspace.Pdf("short.pdf", 3));
+                workspace.Run(settings, false, shortDocument);
+                Assert.DoesNotContain(Workspace.PageTexts(shortDocument.Media[0].FileName), text => text.Contains("Tenth"));
+                var barcodeSettings = Workspace.BarcodeSettings("CODE", AnnotationBarcodeTypes.Code128);
+                barcodeSettings.DocumentLocation = DocumentLocations.Page10;
+                workspace.Run(barcodeSettings, false, shortDocument);
+                Assert.Empty(Workspace.Barcodes(shortDocument.Media[0].FileName, 3));
             }
         }
 
