@@ -49,8 +49,8 @@ namespace CEActAnnotations
                 {
                     if (docProcess.ISelectedWorkflow.IgnoreErrorDocuments)
                     {
-                        // Skipping is only allowed when another export document exists; if this is
-                        // the only one, the error is rethrown so an export never ends with every
+                        // Skipping is only allowed when another export document that is not ignored
+                        // exists; if there is none, the error is rethrown so an export never ends with every
                         // document ignored.
                         if (docProcess.AllExportDocuments.Any(p => p != doc && p.DocumentState.State != DocumentState.DocumentStates.Ignored))
                         {
