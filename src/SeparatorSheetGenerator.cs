@@ -52,19 +52,17 @@ namespace CEActAnnotations
                     var documentHeight = document.Pages[1].MediaBox.Height;
                     var documentwidth = document.Pages[1].MediaBox.Width;
 
-                    ImageStamp stampImage = null;
-                    stampImage = new ImageStamp(ms);
+                    ImageStamp stampImage = new ImageStamp(ms);
 
                     // The stamp keeps the barcode's aspect ratio. For example, height 40 with a
                     // 100 x 300 pixel image gives a width of 40 / 100 * 300 = 120.
-                    var stampwidth = (float)0;
                     // multiply the stamp height by aspect ratio of barcode height/width 
-                    stampwidth = (float)height / barcodeImage.Height * barcodeImage.Width;
+                    var stampwidth = (float)height / barcodeImage.Height * barcodeImage.Width;
 
                     var page = document.Pages[1];
                     // The document type title sits highest on the page, at YIndent 570, above both
                     // barcodes at 430 and 360 and the code text at 330.
-                    var ts11 = new TextStamp(doctype)
+                    var titleStamp = new TextStamp(doctype)
                     {
                         Background = false,
                         Opacity = 1,
@@ -72,10 +70,10 @@ namespace CEActAnnotations
                         HorizontalAlignment = HorizontalAlignment.Center,
                         YIndent = 570
                     };
-                    ts11.TextState.Font = FontRepository.FindFont("Segoe UI Light");
-                    ts11.TextState.FontSize = 65;
-                    ts11.TextState.ForegroundColor = Color.FromRgb(System.Drawing.Color.Black);
-                    page.AddStamp(ts11);
+                    titleStamp.TextState.Font = FontRepository.FindFont("Segoe UI Light");
+                    titleStamp.TextState.FontSize = 65;
+                    titleStamp.TextState.ForegroundColor = Color.FromRgb(System.Drawing.Color.Black);
+                    page.AddStamp(titleStamp);
                     stampImage.HorizontalAlignment = HorizontalAlignment.Center;
                     stampImage.YIndent = 360;
                     stampImage.Height = height;
@@ -89,7 +87,7 @@ namespace CEActAnnotations
                     page.AddStamp(stampImage);
 
                     // The code text is printed between asterisks under the lower barcode.
-                    var ts1 = new TextStamp("*" + barcodeText + "*")
+                    var codeTextStamp = new TextStamp("*" + barcodeText + "*")
                     {
                         Background = false,
                         Opacity = 1,
@@ -97,10 +95,10 @@ namespace CEActAnnotations
                         HorizontalAlignment = HorizontalAlignment.Center,
                         YIndent = 330
                     };
-                    ts1.TextState.Font = FontRepository.FindFont("Arial");
-                    ts1.TextState.FontSize = 15;
-                    ts1.TextState.ForegroundColor = Color.FromRgb(System.Drawing.Color.Black);
-                    page.AddStamp(ts1);
+                    codeTextStamp.TextState.Font = FontRepository.FindFont("Arial");
+                    codeTextStamp.TextState.FontSize = 15;
+                    codeTextStamp.TextState.ForegroundColor = Color.FromRgb(System.Drawing.Color.Black);
+                    page.AddStamp(codeTextStamp);
 
                     document.Save(fileName);
                 }
@@ -206,8 +204,8 @@ namespace CEActAnnotations
         /// </summary>
         public string GetAssemblyDirectory()
         {
-            var codeBase = Assembly.GetExecutingAssembly().Location;
-            return Path.GetDirectoryName(codeBase);
+            var location = Assembly.GetExecutingAssembly().Location;
+            return Path.GetDirectoryName(location);
         }
 
     }
