@@ -261,9 +261,9 @@ namespace CEActAnnotations
                             }
                         }
 
-                        //Calculate the factor for page size of Point * 2.8346457
-                        float factorHeight = pageHeight / 2.8346457f;
-                        float factorWidth = pageWidth / 2.8346457f;
+                        //Calculate the page size in millimetres, at 2.8346457 points per millimetre
+                        float pageHeightMm = pageHeight / 2.8346457f;
+                        float pageWidthMm = pageWidth / 2.8346457f;
 
                         MemoryStream ms = null;
                         ImageStamp imageStamp = null;
@@ -321,18 +321,18 @@ namespace CEActAnnotations
                         }
 
                         //Calculate fast positions.
-                        float xPos = (pageWidth / factorWidth) * settings.LocX;
-                        float xPosMax = (pageWidth / factorWidth) * (settings.LocX + barcodeWidth);
+                        float xPos = (pageWidth / pageWidthMm) * settings.LocX;
+                        float xPosMax = (pageWidth / pageWidthMm) * (settings.LocX + barcodeWidth);
 
                         // PDF y runs upward from the bottom edge while LocY is measured from the
                         // top, so the barcode's lower edge is page height minus LocY minus barcode
                         // height, all in millimetres.
-                        float yPos = factorHeight - settings.LocY - barcodeHeight;
-                        float yPosMax = factorHeight - settings.LocY;
+                        float yPos = pageHeightMm - settings.LocY - barcodeHeight;
+                        float yPosMax = pageHeightMm - settings.LocY;
 
                         //Calculate barcode in pdf file.
-                        float posBarcode = yPos * (pageHeight / factorHeight);
-                        float posBarcodeMax = yPosMax * (pageHeight / factorHeight);
+                        float posBarcode = yPos * (pageHeight / pageHeightMm);
+                        float posBarcodeMax = yPosMax * (pageHeight / pageHeightMm);
 
 
                         //Load page and add barcode image as a stamp.

@@ -144,7 +144,7 @@ namespace CEActAnnotations
         {
             progress.Report(new ProgressMessage("Adding text to file: " + Path.GetFileName(medium.FileName), processId, ProgressTypes.Busy));
             // Update the original file with new pdf document which may also contain some margins
-            String sTmpFile = medium.FileName.Replace(Path.GetFileName(medium.FileName), Path.GetFileNameWithoutExtension(medium.FileName) + "_txt" + Path.GetExtension(medium.FileName));
+            String newFileName = medium.FileName.Replace(Path.GetFileName(medium.FileName), Path.GetFileNameWithoutExtension(medium.FileName) + "_txt" + Path.GetExtension(medium.FileName));
 
             // The source is read into memory, so the rebuilt file can be saved over it.
             using (Document inputDocument = new Document(new MemoryStream(File.ReadAllBytes(medium.FileName))))
@@ -216,23 +216,23 @@ namespace CEActAnnotations
                         string annotationVal = GetNextAnnotationValue(wfDoc, settings, orgAnnotationText, cntrFileName, output);
 
                         // Calulcate the black border to set the correct location of the box in mmm
-                        int H = (int)doc.Pages[i].MediaBox.Height;
-                        int W = (int)doc.Pages[i].MediaBox.Width;
+                        int pageHeight = (int)doc.Pages[i].MediaBox.Height;
+                        int pageWidth = (int)doc.Pages[i].MediaBox.Width;
                         // 2.8346457 points make one millimetre, so the LocX and LocY settings are
                         // in millimetres; 0.35277778 mm is one point, converting the font height
                         // for the top-down Y origin.
-                        float pheight = H / 2.8346457f;
-                        float pwidth = W / 2.8346457f;
-                        float ppw = W / pwidth;
-                        float imgXPosition = ppw * settings.LocX;
-                        float imgYPosition = (pheight - settings.LocY - (0.35277778f * settings.Height)) * (H / pheight);
-                        imgXPosition = imgXPosition < 0 ? 0 : imgXPosition > W ? W : imgXPosition;
+                        float pageHeightMm = pageHeight / 2.8346457f;
+                        float pageWidthMm = pageWidth / 2.8346457f;
+                        float pointsPerMm = pageWidth / pageWidthMm;
+                        float imgXPosition = pointsPerMm * settings.LocX;
+                        float imgYPosition = (pageHeightMm - settings.LocY - (0.35277778f * settings.Height)) * (pageHeight / pageHeightMm);
+                        imgXPosition = imgXPosition < 0 ? 0 : imgXPosition > pageWidth ? pageWidth : imgXPosition;
                         // The position is clamped into the page box so the stamp never starts
                         // outside the page.
-                        imgYPosition = imgYPosition < 0 ? 0 : imgYPosition > H ? H : imgYPosition;
+                        imgYPosition = imgYPosition < 0 ? 0 : imgYPosition > pageHeight ? pageHeight : imgYPosition;
 
                         // this is the equivalent of the text annotation only we use a cstamp
-                        TextStamp ts = new TextStamp(annotationVal)
+                        TextStamp textStamp = new TextStamp(annotationVal)
                         {
                             Background = false,
                             Opacity = 1,
@@ -259,19 +259,19 @@ namespace CEActAnnotations
                             default:
                                 throw new Exception(string.Format("Invalid text rotation '{0}'. Only 0, 90, 180, 270 are valid.", settings.Rotation));
                         }
-                        ts.Rotate = rotationVal;
-                        ts.TextState.Font = Aspose.Pdf.Text.FontRepository.FindFont("Arial");
-                        ts.TextState.FontSize = settings.Height;
-                        ts.TextState.ForegroundColor = Aspose.Pdf.Color.FromRgb(System.Drawing.Color.Black);
-                        doc.Pages[i].AddStamp(ts);
+                        textStamp.Rotate = rotationVal;
+                        textStamp.TextState.Font = Aspose.Pdf.Text.FontRepository.FindFont("Arial");
+                        textStamp.TextState.FontSize = settings.Height;
+                        textStamp.TextState.ForegroundColor = Aspose.Pdf.Color.FromRgb(System.Drawing.Color.Black);
+                        doc.Pages[i].AddStamp(textStamp);
                     }
-                    doc.Save(sTmpFile);
+                    doc.Save(newFileName);
                 }
             }
 
             // From here on the medium points at the stamped "_txt" copy, so later steps work on
             // it.
-            medium.FileName = sTmpFile;
+            medium.FileName = newFileName;
         }
         #endregion
     }
