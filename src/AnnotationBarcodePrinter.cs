@@ -285,17 +285,16 @@ namespace CEActAnnotations
                                     image.RotateFlip(RotateFlipType.Rotate270FlipNone);
                                     break;
                                 default:
-                                    throw new System.Exception($"Unhandled rotation: {settings.Rotation.ToString()}");
+                                    throw new Exception($"Unhandled rotation: {settings.Rotation}");
 
                             }
                             ms = new MemoryStream();
-                            image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                            image.Save(ms, ImageFormat.Png);
                             image.Dispose();
                             imageStamp = new ImageStamp(ms);
                         }
                         else
                         {
-                            ms = barcodeImgStream;
                             imageStamp = new ImageStamp(barcodeImgStream);
                         }
 
@@ -441,7 +440,7 @@ namespace CEActAnnotations
                     generator.Parameters.ImageWidth.Millimeters = (settings.Width * (tempImage.Height / settings.Height));
     
                     Bitmap fixedSizeImage = generator.GenerateBarCodeImage();
-                    fixedSizeImage.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    fixedSizeImage.Save(ms, ImageFormat.Png);
                     fixedSizeImage.Dispose();
                 }
                 tempImage.Dispose();

@@ -330,7 +330,6 @@ namespace CEActAnnotations.Settings
             xnb = xml.CreateElement("CounterFileMinValueLength");
             xnb.InnerText = CounterFileMinValueLength.ToString();
             e.AppendChild(xnb);
-            e.AppendChild(xnb);
 
             xnb = xml.CreateElement("CounterOption");
             // Enums are written as ints to match the casts in LoadFromXml.
