@@ -376,9 +376,9 @@ namespace CEActAnnotations
                                 while (sWriteAfterCntr.Length < Math.Max(foundKey.Value.Length, settings.CounterFileMinValueLength))
                                     sWriteAfterCntr = "0" + sWriteAfterCntr;
                                 foundKey.Value = sWriteAfterCntr;
-                                foreach (CounterFileData cntrFileData2 in cntrFileData)
+                                foreach (CounterFileData cntrDataLine in cntrFileData)
                                 {
-                                    sbWriteTxt.AppendLine(cntrFileData2.Key + ";" + cntrFileData2.Value);
+                                    sbWriteTxt.AppendLine(cntrDataLine.Key + ";" + cntrDataLine.Value);
                                 }
                                 File.WriteAllText(sFile, sbWriteTxt.ToString(), System.Text.Encoding.GetEncoding("iso-8859-1"));
                                 break;
@@ -392,9 +392,9 @@ namespace CEActAnnotations
                                 while (sRetVal.Length < Math.Max(foundKey.Value.Length, settings.CounterFileMinValueLength))
                                     sRetVal = "0" + sRetVal;
                                 foundKey.Value = sRetVal;
-                                foreach (CounterFileData cntrFileData2 in cntrFileData)
+                                foreach (CounterFileData cntrDataLine in cntrFileData)
                                 {
-                                    sbWriteTxt.AppendLine(cntrFileData2.Key + ";" + cntrFileData2.Value);
+                                    sbWriteTxt.AppendLine(cntrDataLine.Key + ";" + cntrDataLine.Value);
                                 }
                                 File.WriteAllText(sFile, sbWriteTxt.ToString(), System.Text.Encoding.GetEncoding("iso-8859-1"));
                                 break;
@@ -454,7 +454,7 @@ namespace CEActAnnotations
             // is returned unchanged and no zones are moved.
             if (settings.BorderTop > 0 || settings.BorderBottom > 0 || settings.BorderLeft > 0 || settings.BorderRight > 0)
             {
-                List<int> affectedPageindices = new List<int>();
+                List<int> affectedPageIndices = new List<int>();
                 PdfFileEditor pdfEditor = new PdfFileEditor();
                 // The border values are percentages of the page, and the null arguments leave the
                 // content width and height for Aspose to derive.
@@ -491,16 +491,16 @@ namespace CEActAnnotations
                 {
                     // Page numbers here are one-based for Aspose and zero-based for the OCR and
                     // alternative zones.
-                    affectedPageindices.Add(i - 1);
+                    affectedPageIndices.Add(i - 1);
                     rgiPageNumFullDoc.Add(i);
                 }
                 // The resized copy is written next to the original with "_bd" added to the name;
                 // the original file is left in place.
                 String sTmpFile = medium.FileName.Replace(Path.GetFileName(medium.FileName), Path.GetFileNameWithoutExtension(medium.FileName) + "_bd" + Path.GetExtension(medium.FileName));
                 pdfEditor.ResizeContents(medium.FileName, sTmpFile, rgiPageNumFullDoc.ToArray(), resizeParameters);
-                ApplyBordersToOcrZones(medium, settings, affectedPageindices);
+                ApplyBordersToOcrZones(medium, settings, affectedPageIndices);
                 // wfDoc is dereferenced here, so this path requires a workflow document.
-                ApplyBordersToAlternativeZones(wfDoc, settings, affectedPageindices, wfDoc.Media.IndexOf(medium));
+                ApplyBordersToAlternativeZones(wfDoc, settings, affectedPageIndices, wfDoc.Media.IndexOf(medium));
 
                 return sTmpFile;
             }

@@ -158,7 +158,7 @@ namespace CEActAnnotations
                 }
                 catch (Exception ex)
                 {
-                    if (ex is System.FormatException)
+                    if (ex is FormatException)
                     {
                         using (Document tmpDoc = new Document())
                         {
@@ -260,7 +260,7 @@ namespace CEActAnnotations
                                 throw new Exception(string.Format("Invalid text rotation '{0}'. Only 0, 90, 180, 270 are valid.", settings.Rotation));
                         }
                         textStamp.Rotate = rotationVal;
-                        textStamp.TextState.Font = Aspose.Pdf.Text.FontRepository.FindFont("Arial");
+                        textStamp.TextState.Font = FontRepository.FindFont("Arial");
                         textStamp.TextState.FontSize = settings.Height;
                         textStamp.TextState.ForegroundColor = Aspose.Pdf.Color.FromRgb(System.Drawing.Color.Black);
                         doc.Pages[i].AddStamp(textStamp);
